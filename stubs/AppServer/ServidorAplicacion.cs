@@ -11,7 +11,8 @@ using KactusDiscovery;
 
 namespace AppServer
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    // Mono sends a FaultException's own message only with IncludeExceptionDetailInFaults.
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class ServidorAplicacion : IKNmMohoeWCF
     {
         private static ServiceHost host;
