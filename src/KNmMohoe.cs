@@ -51,8 +51,10 @@ namespace KNmMohoeBD
                 g_valueA = valueA;
                 g_valueB = valueB;
 
-                // Each call replaces the channel without closing the previous one. The new channel
-                // is what every later call and any reconnect will use.
+                // The previous channel, often faulted after a connection failure, is aborted before
+                // it is replaced. The new channel is what every later call and any reconnect will use.
+                if (com != null)
+                    ((System.ServiceModel.IClientChannel)com).Abort();
                 com = new ServiceWrapper<IKNmMohoeWCF>(valueA, valueB).Channel;
 
              }
@@ -121,15 +123,11 @@ namespace KNmMohoeBD
                 else
                     return aux;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException ex)
             {
-                InicializaServer();
-
-                object aux = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (aux == null)
-                    return System.DBNull.Value;
-                else
-                    return aux;
+                // A call that timed out may have reached the server and been applied, so it is
+                // not sent again.
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -593,9 +591,8 @@ namespace KNmMohoeBD
             }
             catch (System.ServiceModel.CommunicationException)
             {
-                // A connection failure or a timeout leads to a reconnect and a single retry with
-                // the same statement. A statement that already ran before the failure may run
-                // again.
+                // A connection failure leads to a reconnect and a single retry with the same
+                // statement. A statement that already ran before the failure may run again.
                 InicializaServer();
 
                 object[] pDataIN_Ins;
@@ -606,17 +603,10 @@ namespace KNmMohoeBD
                 pDataOUT = pDataOUT_Ins;
                 return aux;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException ex)
             {
-                InicializaServer();
-
-                object[] pDataIN_Ins;
-                pDataIN_Ins = (object[])pDataIN;
-               
-                object[] pDataOUT_Ins;
-                int aux = com.EjecutarSQL(pDataIN_Ins, out pDataOUT_Ins, out pStError);
-                pDataOUT = pDataOUT_Ins;
-                return aux;
+                // A statement that timed out may have run on the server, so it is not sent again.
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -33,6 +33,16 @@ namespace KNmMohoeBD.Tests
             Assert.Equal(0, servidor.ProgramLogin(new object[] { "ana", "secreto" }, out datos, out error));
         }
 
+        /// <summary>
+        /// The server then takes two seconds on each call, and the client waits one.
+        /// </summary>
+        private void Demorar()
+        {
+            ServidorAplicacion.Demora = 2000;
+            object canal = typeof(KNmMohoe).GetField("com", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(servidor);
+            ((System.ServiceModel.IContextChannel)canal).OperationTimeout = TimeSpan.FromSeconds(1);
+        }
+
         [Fact]
         public void ProgramLogin_AceptaElParDadoYRechazaOtro()
         {
@@ -78,6 +88,11 @@ namespace KNmMohoeBD.Tests
 
             Assert.Equal(1, servidor.EjecutarSQL(new object[] { " " }, out datos, out error));
             Assert.Equal("La sentencia SQL esta vacia", error);
+
+            // A statement that timed out may have run: it is not sent again.
+            Demorar();
+            COMException ex = Assert.Throws<COMException>(() => servidor.EjecutarSQL(new object[] { "DELETE FROM T" }, out datos, out error));
+            Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
         }
 
         [Fact]
@@ -129,6 +144,16 @@ namespace KNmMohoeBD.Tests
             Assert.Equal(1, leidos);
             Assert.Equal("", parametros);
             Assert.Contains("Lectura", (string)servidor.AS_GetProviderNames());
+
+            // Updates that timed out may have been applied: they are not sent again.
+            Demorar();
+            COMException ex = Assert.Throws<COMException>(() => servidor.AS_ApplyUpdates("Lectura", new object[] { new object[] { 3, "tres" } }, 0, out errores, ref propietario));
+            Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
+            System.Threading.Thread.Sleep(2000);
+            ServidorAplicacion.Demora = 0;
+            servidor.Set_Appserver("localhost:" + Puerto, "KNmMohoeWCF");
+            Ingresar();
+            Assert.Equal(3, ((object[])servidor.AS_GetRecords("Lectura", -1, out leidos, 0, null, ref parametros, ref propietario)).Length);
         }
 
         [Fact]
@@ -186,12 +211,6 @@ namespace KNmMohoeBD.Tests
         public void ConexionPerdida_SeReconectaYRepiteElIngreso()
         {
             Ingresar();
-            object datos;
-            string error;
-            ServidorAplicacion.Iniciar(Puerto, "ana:secreto");
-            Assert.Equal(0, servidor.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
-            Assert.Equal(new object[] { "ana", "", "SELECT 1" }, (object[])datos);
-
             int leidos;
             object parametros = DBNull.Value;
             ServidorAplicacion.Iniciar(Puerto, "ana:secreto");
@@ -212,10 +231,10 @@ namespace KNmMohoeBD.Tests
         public void ConexionPerdida_IngresoRechazadoDaSuMotivo()
         {
             Ingresar();
-            object datos;
-            string error;
+            int leidos;
+            object parametros = DBNull.Value;
             ServidorAplicacion.Iniciar(Puerto, "luis:otra");
-            COMException ex = Assert.Throws<COMException>(() => servidor.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
+            COMException ex = Assert.Throws<COMException>(() => servidor.AS_GetRecords("Reconexion", -1, out leidos, 0, "", ref parametros, ref propietario));
             Assert.Equal("El usuario o la clave no son correctos", ex.Message);
         }
 

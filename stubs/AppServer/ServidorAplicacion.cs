@@ -20,6 +20,12 @@ namespace AppServer
         private static readonly Dictionary<string, List<object>> filas = new Dictionary<string, List<object>>();
         private static readonly Dictionary<string, object> parametros = new Dictionary<string, object>();
 
+        /// <summary>
+        /// Milliseconds that each call of a session that has logged in waits before it is served,
+        /// so a test can make the client time out. Iniciar sets it back to 0.
+        /// </summary>
+        public static int Demora;
+
         private string usuario;
         private string empresa = "";
 
@@ -39,6 +45,7 @@ namespace AppServer
         public static void Iniciar(int puerto, params string[] pares)
         {
             Detener();
+            Demora = 0;
             usuarios = pares.Select(p => p.Split(new[] { ':' }, 2)).ToDictionary(p => p[0], p => p[1]);
             host = new ServiceHost(typeof(ServidorAplicacion));
             System.ServiceModel.Description.ServiceEndpoint punto = host.AddServiceEndpoint(typeof(IKNmMohoeWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + puerto + "/KNmMohoeWCF");
@@ -61,6 +68,7 @@ namespace AppServer
             if (usuario == null)
                 throw new FaultException("La sesion no ha ingresado: " + linea);
             Console.WriteLine(usuario + ": " + linea);
+            System.Threading.Thread.Sleep(Demora);
         }
 
         private static List<object> Filas(string proveedor)
