@@ -215,6 +215,11 @@ namespace KNmMohoeBD.Tests
             object parametros = DBNull.Value;
             ServidorAplicacion.Iniciar(Puerto, "ana:secreto");
             Assert.IsType<object[]>(servidor.AS_GetRecords("Reconexion", -1, out leidos, 0, "", ref parametros, ref propietario));
+
+            // A replayed login that the server refuses gives its reason.
+            ServidorAplicacion.Iniciar(Puerto, "luis:otra");
+            COMException ex = Assert.Throws<COMException>(() => servidor.AS_GetRecords("Reconexion", -1, out leidos, 0, "", ref parametros, ref propietario));
+            Assert.Equal("El usuario o la clave no son correctos", ex.Message);
         }
 
         [Fact]
@@ -225,17 +230,6 @@ namespace KNmMohoeBD.Tests
             ServidorAplicacion.Iniciar(Puerto, "ana:secreto");
             COMException ex = Assert.Throws<COMException>(() => servidor.Generic(new object[] { 1 }, out datos));
             Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
-        }
-
-        [Fact]
-        public void ConexionPerdida_IngresoRechazadoDaSuMotivo()
-        {
-            Ingresar();
-            int leidos;
-            object parametros = DBNull.Value;
-            ServidorAplicacion.Iniciar(Puerto, "luis:otra");
-            COMException ex = Assert.Throws<COMException>(() => servidor.AS_GetRecords("Reconexion", -1, out leidos, 0, "", ref parametros, ref propietario));
-            Assert.Equal("El usuario o la clave no son correctos", ex.Message);
         }
 
         [Fact]
