@@ -370,13 +370,13 @@ namespace KNmMohoeBD
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                p_data_out = (int)0;
+                p_data_out = 0;
                 p_txtError = ex.Message;
                 return 0;
             }
             catch (System.TimeoutException ex)
             {
-                p_data_out = (int)0;
+                p_data_out = 0;
                 p_txtError = ex.Message;
                 return 0;
             }
