@@ -357,9 +357,8 @@ namespace KNmMohoeBD
                 // The input is kept before the cast so a later reconnect can replay this same
                 // login.
                 g_data_in = p_data_in;
-                object[] pDataIN = (object[])p_data_in;
                 object[] pDataOUT;
-                int aux = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+                int aux = com.ProgramLogin((object[])p_data_in, out pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
                 return aux;
 
@@ -488,9 +487,8 @@ namespace KNmMohoeBD
 
             try
             {
-                object[] pDataIN = (object[])pArrPrograma;
                 object[] pDataOUT_Ins;
-                com.BuscarPathProgramaArreglo(pDataIN, pStParams, pStTipUsua, pStCodUsua, out pDataOUT_Ins);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUT_Ins);
                 pDataOUT = pDataOUT_Ins;
             }
             catch (System.ServiceModel.FaultException ex)
@@ -517,12 +515,7 @@ namespace KNmMohoeBD
 
             try
             {
-
-                object[] pDataIN_Ins;
-
-                pDataIN_Ins = (object[])pDataIN;
-               int aux= com.GenerarRMT(pDataIN_Ins);
-               return aux;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -548,11 +541,7 @@ namespace KNmMohoeBD
         {
             try
             {
-
-                object[] pDataIN_Ins;
-
-                pDataIN_Ins = (object[])pDataIN;
-                com.AsignaEmpresa(pDataIN_Ins);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -577,11 +566,8 @@ namespace KNmMohoeBD
 
             try
             {
-                object[] pDataIN_Ins;
-                pDataIN_Ins = (object[])pDataIN;
-
                 object[] pDataOUT_Ins;
-                int aux = com.EjecutarSQL(pDataIN_Ins, out pDataOUT_Ins, out pStError);
+                int aux = com.EjecutarSQL((object[])pDataIN, out pDataOUT_Ins, out pStError);
                 pDataOUT = pDataOUT_Ins;
                 return aux;
             }
@@ -595,11 +581,8 @@ namespace KNmMohoeBD
                 // statement. A statement that already ran before the failure may run again.
                 InicializaServer();
 
-                object[] pDataIN_Ins;
-                pDataIN_Ins = (object[])pDataIN;
-                
                 object[] pDataOUT_Ins;
-                int aux = com.EjecutarSQL(pDataIN_Ins, out pDataOUT_Ins, out pStError);
+                int aux = com.EjecutarSQL((object[])pDataIN, out pDataOUT_Ins, out pStError);
                 pDataOUT = pDataOUT_Ins;
                 return aux;
             }
